@@ -1,0 +1,75 @@
+using UnityEngine;
+
+public class MP_SHOW_JEWELRY : MonoBehaviour {
+
+	[SerializeField]
+	private GameObject[]	jewelries;
+	[SerializeField]
+	private GameObject		buttonFull;
+
+	private DelegateParamInt conditionCB;
+
+	// Use this for initialization
+	void Start () {
+	
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+
+	void drawJewelry() {
+		for( int i = 0; i < 7; i++ ) {
+			// jewelries needs at least 7 entries; the first `jewelry` of them are shown.
+			if( UserData.jewelry > i ) jewelries[i].SetActive( true );
+			else jewelries[i].SetActive( false );
+		}
+	}
+
+	public void Show( DelegateParamInt nextCB ) {
+		Debug.Log( "MP_SHOW_JEWELRY : Show");
+		conditionCB = nextCB;
+
+		this.gameObject.SetActive( true );
+
+		drawJewelry();
+
+		if( UserData.jewelry < 7 ) buttonFull.SetActive( true );
+		else buttonFull.SetActive( false );
+		
+		this.gameObject.GetComponent<UnityEngine.UI.Button>().enabled = true;
+	}
+
+	public void OnClickFull() {
+
+		int dot = SecurityIII.GetInt( UserData.dotory );
+
+		if( dot < 3 ) {
+			Global.Instance.CallToast( UserData.GetString(2) );
+			return;
+		} else {
+			// The refill always costs 3 acorns, however many jewels are missing.
+			UserData.dotory = SecurityIII.AddEncInt( UserData.dotory, -3 );
+			UserData.SaveDotory();
+		}
+
+		UserData.jewelry = 7;
+		UserData.SaveJewelry();
+
+		drawJewelry();
+
+		if( UserData.jewelry < 7 ) buttonFull.SetActive( true );
+		else buttonFull.SetActive( false );
+		
+		Sound.Instance.play( SoundName.SOUND_ITEMoptain );
+	}
+
+	public void OnClick() {
+		Debug.Log( "MP_SHOW_JEWELRY : OnClick");
+		// Close
+		this.gameObject.SetActive( false );
+
+		conditionCB( 0 );
+	}
+}
