@@ -66,9 +66,9 @@ public class BattleEffect : MonoBehaviour
         duration = dur;
         etime = 0;
         list.Clear();
-        if (eBateff == EBattleEffect.AddedExps)
+        if (eBateff == EBattleEffect.ActMedal)
         {
-            // The exps effect runs much faster, at 10 frames per second.
+            // The active-medal effect runs much faster, at 10 frames per second.
             ratio = 10f;
             for (int i = 1; i <= 6; i++)
             {

@@ -117,7 +117,7 @@ public class Char : MonoBehaviour
     /// <summary>
     /// The frame count is read here so cbEnd fires on the last frame.
     /// </summary>
-    public void SetAnimation(float speed, EANIMATION ani, DelegateParam0 cbEnd)
+    public void SetAnimation(float speed, EANIMATION ani, DelegateParam0 cbEnd = null)
     {
         m_speed = speed;
         elTime = 0;

@@ -456,7 +456,7 @@ public class PanelBg : MonoBehaviour
 	/// <summary>
 	/// Tweens the background container. Null handlers are simply not attached.
 	/// </summary>
-	public void MoveBG(float duration, Vector3 endValue, System.Action<AbstractGoTween> onStart, System.Action<AbstractGoTween> onFinish)
+	public void MoveBG(float duration, Vector3 endValue, System.Action<AbstractGoTween> onStart = null, System.Action<AbstractGoTween> onFinish = null)
 	{
 		AbstractGoTween t = bgGo.transform.localPositionTo(duration, endValue);
 		if(onStart != null)

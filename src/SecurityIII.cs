@@ -45,7 +45,7 @@ public static class SecurityIII {
         return float.Parse(dec);
     }
 
-    public static string AddEncInt(string enc, int value) {
+    public static string AddEncInt(this string enc, int value) {
         int ret = 0;
         if (enc == null || enc == string.Empty) {
             ret = value;
@@ -57,7 +57,7 @@ public static class SecurityIII {
         return ret.ToString().Encrypt();
     }
 
-    public static int GetInt(string enc) {
+    public static int GetInt(this string enc) {
         if (enc == null || enc == string.Empty) {
             return 0;
         }
@@ -65,3 +65,6 @@ public static class SecurityIII {
         return int.Parse(dec);
     }
 }
+
+// UserData and PanelBattle name this namespace in their using lines.
+namespace Security { }

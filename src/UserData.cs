@@ -747,6 +747,7 @@ public class UserData : MonoBehaviour
             m.idx = node[i]["idx"].AsInt;
             m.sname = (string)node[i]["name"];
             m.sname.Replace(" ", string.Empty);
+            m.name = m.sname;
             m.actpass = node[i]["ActOrPass"].AsInt;
             m.image = (string)node[i]["image"];
             m.image.Replace(" ", string.Empty);
@@ -1457,7 +1458,7 @@ public class UserData : MonoBehaviour
 
                         }
                     }
-                    else if (medal.medal_attr == EMedalAttr.MEDAL_AT)
+                    else if (medal.medal_attr == EMedalAttr.MEDAL_ATTRIPLE)
                     {
                         if (medal.value > 0)
                         {
