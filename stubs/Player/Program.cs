@@ -23,6 +23,7 @@ public static class Player
             Console.WriteLine("> " + line);
             try { Run(line); }
             catch (Exception e) { Console.WriteLine("! " + e.Message); }
+            Engine.errors.Clear();
         }
         return 0;
     }
@@ -65,7 +66,6 @@ public static class Player
                 throw new ArgumentException("unknown command " + w[0]);
         }
         foreach (Exception e in Engine.errors) Console.WriteLine("! " + e.GetType().Name + ": " + e.Message);
-        Engine.errors.Clear();
     }
 
     static float Num(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }

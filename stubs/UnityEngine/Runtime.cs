@@ -134,9 +134,9 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop;
-        public void Play() { Console.WriteLine("[audio] play " + (clip == null ? "none" : clip.name) + (loop ? " (loop)" : string.Empty)); }
+        public void Play() { if (!Debug.quiet) Console.WriteLine("[audio] play " + (clip == null ? "none" : clip.name) + (loop ? " (loop)" : string.Empty)); }
         public void Stop() { }
-        public void PlayOneShot(AudioClip shot) { Console.WriteLine("[audio] once " + (shot == null ? "none" : shot.name)); }
+        public void PlayOneShot(AudioClip shot) { if (!Debug.quiet) Console.WriteLine("[audio] once " + (shot == null ? "none" : shot.name)); }
     }
 
     /// <summary>

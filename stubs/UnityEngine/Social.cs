@@ -31,7 +31,7 @@ namespace UnityEngine
         public static void ReportScore(long score, string board, Action<bool> callback)
         {
             if (!boards.TryGetValue(board, out long best) || score > best) boards[board] = score;
-            Console.WriteLine("[leaderboard] " + board + " reported " + score);
+            if (!Debug.quiet) Console.WriteLine("[leaderboard] " + board + " reported " + score);
             callback(true);
         }
 
