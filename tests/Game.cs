@@ -79,6 +79,12 @@ static class Game
 
     public static void SetPrefs(string dir, string lines)
     {
-        File.WriteAllText(Path.Combine(dir, "prefs.txt"), lines.Replace("=", "\t"));
+        var sb = new System.Text.StringBuilder();
+        foreach (string line in lines.Split('\n', StringSplitOptions.RemoveEmptyEntries))
+        {
+            int eq = line.IndexOf('=');
+            sb.Append(line.Substring(0, eq)).Append('\t').Append(line.Substring(eq + 1)).Append('\n');
+        }
+        File.WriteAllText(Path.Combine(dir, "prefs.txt"), sb.ToString());
     }
 }
