@@ -12,6 +12,8 @@ public class PanelPlay : MonoBehaviour
 	private PanelShop panelShop;
 	[SerializeField]
 	private PanelAni panelAni;
+	[SerializeField]
+	private MP_SHOP mp_shop;
 
 	[SerializeField]
 	private GameObject topLeftGo;
@@ -897,6 +899,7 @@ public class PanelPlay : MonoBehaviour
 			(x =>
 			{
 				DoneDownMoveAni(3);
+				mp_shop.Show(result => panelMenu.OnClickExit());
 			});
 	}
 
