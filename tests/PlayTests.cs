@@ -158,13 +158,15 @@ public class PlayTests
         Assert.Equal(123, UserData.AI);
         ClearDots();
         PutDotUnderHoglet(EMapType.NPC);
-        Play.dotList[0].SetPosition(0, 400);
+        MapObject dot = Play.dotList[0];
+        dot.SetPosition(0, 200);
         Global.Instance.MainChar = new Vector2(0, 0);
-        Game.Do("click Canvas/PanelPlay OnClickPlay");
+        Game.Do("seed 1", "click Canvas/PanelPlay OnClickPlay");
         Assert.True(Play.bTarget);
         Assert.Equal(EMapType.NPC, Play.TargetType);
         Game.Wait(30);
-        Assert.NotNull(Game.Find("Canvas/PanelBattle"));
+        Assert.DoesNotContain(dot, Play.dotList);
+        Assert.Equal(EDir.Up, Global.Instance.MainCharDir);
     }
 
     [Fact]
