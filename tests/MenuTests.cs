@@ -83,7 +83,9 @@ public class MenuTests
     public void MinimapMirrorsTheDotsAndATapSendsTheHogletToTheNearestDot()
     {
         Game.StartPlaying();
-        Game.Do("click Canvas/PanelPlay OnClickMiniMap", "wait 1");
+        Global.Instance.MainChar = Vector2.zero;
+        PanelPlay.Instance.dotList[0].SetPosition(200, 0);
+        Game.Do("seed 3", "click Canvas/PanelPlay OnClickMiniMap", "wait 1");
         Assert.Equal(PanelPlay.Instance.dotList.Count + 1, Game.Find(C + "page2").transform.childCount);
         Assert.Equal(1f, (float)Game.Field(PanelPlay.Instance, "active_ratio"));
 
@@ -95,7 +97,7 @@ public class MenuTests
         Game.Do("tap " + C + "page2 " + at.x + " " + at.y);
         Assert.Equal(new Vector2(dot.px, dot.py), PanelPlay.Instance.Target);
         Assert.Equal(dot.mapType, PanelPlay.Instance.TargetType);
-        Game.Wait(90);
+        Game.Wait(20);
         Assert.DoesNotContain(dot, PanelPlay.Instance.dotList);
     }
 
