@@ -12,12 +12,15 @@ public class BattleTests
 
     static int Enemy_(string name) { return UserData.EnemyDic.Values.First(e => e.sname == name).idx; }
 
+    static int savedStage;
+
     /// <summary>
-    /// Plays with a strong hero wearing the given medals (by name) and starts a fight.
+    /// Plays with a strong hero wearing the given medals (by name) and starts a fight; a boss
+    /// (type 2) through its dot.
     /// </summary>
     static void StartFight(string enemy, int type = 0, int dx = 40, params string[] medals)
     {
-        Game.StartPlaying(dir => Game.SetPrefs(dir, "HP_MAX=" + "100".Encrypt() + "\nHP=100\nAT=" + "6".Encrypt() + "\nDX=" + dx.ToString().Encrypt() + "\n"));
+        Game.StartPlaying(dir => Game.SetPrefs(dir, "HP_MAX=" + "100".Encrypt() + "\nHP=100\nAT=" + "6".Encrypt() + "\nDX=" + dx.ToString().Encrypt() + "\nSTAGE=" + savedStage + "\n"));
         UserData.medalSlot = new int[] { 0, 0, 0 };
         for (int i = 0; i < medals.Length; i++)
         {
@@ -27,7 +30,16 @@ public class BattleTests
             UserData.SetMedalSlot(UserData.userMedalDic.Keys.Max(), true);
         }
         Game.Do("seed 11");
-        Global.Instance.CallBattle(type, Enemy_(enemy));
+        if (type == 2)
+        {
+            Game.PutDot(EMapType.Boss);
+            Game.Do("click Canvas/PanelPlay OnClickPlay", "wait 0.1");
+            Assert.Equal(Enemy_(enemy), (int)Game.Field(Battle, "enemyIndex"));
+        }
+        else
+        {
+            Global.Instance.CallBattle(type, Enemy_(enemy));
+        }
         Game.Wait(2.5f);
     }
 
@@ -158,8 +170,9 @@ public class BattleTests
     [Fact]
     public void BossStoryThenFightAWinOpensTheNextStageWithItsGift()
     {
+        savedStage = 2;
         StartFight("ENEMY_seaurchin", 2, 4);
-        UserData.stage = 2;
+        savedStage = 0;
         Assert.NotNull(Game.Find("Canvas/PanelBattle/talk"));
         Game.Do("click Canvas/PanelBattle/talk OnClick");
         Enemy.hp = 1;
@@ -176,8 +189,10 @@ public class BattleTests
     [Fact]
     public void AfterStageEightTheEndingPlaysAndANewRoundStartsHarder()
     {
+        savedStage = 7;
         StartFight("ENEMY_crownofthorns", 2, 4);
-        UserData.stage = 7;
+        savedStage = 0;
+        Assert.Equal(SoundName.BGM_StoryBOSS, Sound.Instance.GetBGM());
         Game.Do("click Canvas/PanelBattle/talk OnClick");
         Enemy.hp = 1;
         Watch(20, () => 0);

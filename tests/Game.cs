@@ -64,6 +64,25 @@ static class Game
         Assert.Empty(Engine.errors);
     }
 
+    public static void ClearDots()
+    {
+        foreach (MapObject dot in PanelPlay.Instance.dotList) UnityEngine.Object.Destroy(dot.gameObject);
+        PanelPlay.Instance.dotList.Clear();
+    }
+
+    /// <summary>
+    /// A dot of that type just beside the hoglet, the only one on the minimap.
+    /// </summary>
+    public static void PutDot(EMapType type)
+    {
+        ClearDots();
+        MapObject dot = UnityEngine.Object.Instantiate(PanelPlay.Instance.dot_hoglet.gameObject).GetComponent<MapObject>();
+        dot.transform.SetParent(Find("Canvas/PanelPlay/miniMap").transform);
+        dot.Show(type);
+        dot.SetPosition(Global.Instance.MainChar.x + 30, Global.Instance.MainChar.y);
+        PanelPlay.Instance.dotList.Add(dot);
+    }
+
     public static GameObject Find(string path) { return Engine.Find(path); }
     public static T Get<T>(string path) { GameObject go = Engine.Find(path); Assert.NotNull(go); return go.GetComponent<T>(); }
 

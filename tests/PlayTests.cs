@@ -7,12 +7,6 @@ public class PlayTests
 {
     static PanelPlay Play { get { return PanelPlay.Instance; } }
 
-    static void ClearDots()
-    {
-        foreach (MapObject dot in Play.dotList) Object.Destroy(dot.gameObject);
-        Play.dotList.Clear();
-    }
-
     [Fact]
     public void HeldDirectionGoesThreeTimesTheTopSpeedAndReleaseTwice()
     {
@@ -36,7 +30,7 @@ public class PlayTests
     public void WalkStaysWithinTheMapAndCostsFoodWhileStandingHeals()
     {
         Game.StartPlaying();
-        ClearDots();
+        Game.ClearDots();
         Global.Instance.MainChar = new Vector2(700, 0);
         Game.Do("seed 5", "click Canvas/PanelPlay OnClickDirection 0", "wait 5.1");
         Assert.Equal(720, Global.Instance.MainChar.x);
@@ -61,21 +55,11 @@ public class PlayTests
         Assert.InRange(Play.dotList.Count(d => d.mapType == EMapType.NPC), 1, 3);
         Assert.DoesNotContain(Play.dotList, d => d.mapType == EMapType.Boss);
 
-        ClearDots();
+        Game.ClearDots();
         UserData.nCatchEvent = UserData.nCatchEventMax;
         create.Invoke(Play, null);
         create.Invoke(Play, null);
         Assert.Equal(1, Play.dotList.Count(d => d.mapType == EMapType.Boss));
-    }
-
-    static void PutDotUnderHoglet(EMapType type)
-    {
-        ClearDots();
-        MapObject dot = Object.Instantiate(PanelPlay.Instance.dot_hoglet.gameObject).GetComponent<MapObject>();
-        dot.transform.SetParent(Game.Find("Canvas/PanelPlay/miniMap").transform);
-        dot.Show(type);
-        dot.SetPosition(Global.Instance.MainChar.x + 30, Global.Instance.MainChar.y);
-        Play.dotList.Add(dot);
     }
 
     [Fact]
@@ -84,7 +68,7 @@ public class PlayTests
         for (int seed = 0; seed < 6; seed++)
         {
             Game.StartPlaying();
-            PutDotUnderHoglet(EMapType.Mission);
+            Game.PutDot(EMapType.Mission);
             int foods = UserData.userFoodList.Count, items = UserData.userItemList.Count, medals = UserData.userMedalDic.Count;
             Game.Do("seed " + seed, "click Canvas/PanelPlay OnClickPlay", "wait 0.2");
 
@@ -156,8 +140,8 @@ public class PlayTests
         UserData.SetGood(8);
         Game.Wait(0.1f);
         Assert.Equal(123, UserData.AI);
-        ClearDots();
-        PutDotUnderHoglet(EMapType.NPC);
+        Game.ClearDots();
+        Game.PutDot(EMapType.NPC);
         MapObject dot = Play.dotList[0];
         dot.SetPosition(0, 200);
         Global.Instance.MainChar = new Vector2(0, 0);
@@ -192,7 +176,7 @@ public class PlayTests
         Game.Wait(1);
         Assert.NotEqual(frame, map.sprite.name);
         float mapX = map.transform.localPosition.x;
-        ClearDots();
+        Game.ClearDots();
         Game.Do("click Canvas/PanelPlay OnClickDirection 0", "wait 1");
         Assert.True(map.transform.localPosition.x < mapX);
     }

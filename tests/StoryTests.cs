@@ -40,12 +40,7 @@ public class StoryTests
     {
         Game.StartPlaying();
         UserData.hp = 3; UserData.fp = 10;
-        foreach (MapObject d in PanelPlay.Instance.dotList) Object.Destroy(d.gameObject);
-        PanelPlay.Instance.dotList.Clear();
-        MapObject dot = Object.Instantiate(PanelPlay.Instance.dot_hoglet.gameObject).GetComponent<MapObject>();
-        dot.Show(EMapType.NPC);
-        dot.SetPosition(Global.Instance.MainChar.x + 30, Global.Instance.MainChar.y);
-        PanelPlay.Instance.dotList.Add(dot);
+        Game.PutDot(EMapType.NPC);
         Game.Do("seed 1", "click Canvas/PanelPlay OnClickPlay", "wait 2.5");
         Assert.NotNull(Game.Find(B + "talk"));
         Assert.Equal(SoundName.BGM_NPC, Sound.Instance.GetBGM());
