@@ -32,6 +32,7 @@ static class Game
         UserData.StoryDic.Clear(); UserData.bIntroStory = false; UserData.AI = 0;
         if (prepare != null) prepare(DataDir);
         Engine.Reset();
+        UnityEngine.Random.InitState(12345);
         SceneMain.Build();
         Engine.Step();
         NoErrors();
