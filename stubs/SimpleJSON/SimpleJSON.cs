@@ -26,12 +26,15 @@ namespace SimpleJSON
         public virtual void Add(JSONNode item) { }
         public virtual void Add(string key, JSONNode item) { }
 
-        public virtual string Value { get { return value; } set { this.value = value ?? string.Empty; quoted = true; } }
+        public virtual string Value { get { return value; } set { SetValue(value, true); } }
+
+        /// <summary>Text is written quoted, numbers bare.</summary>
+        internal virtual void SetValue(string text, bool quote) { value = text ?? string.Empty; quoted = quote; }
 
         public int AsInt
         {
             get { return double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double d) ? (int)d : 0; }
-            set { Value = value.ToString(CultureInfo.InvariantCulture); quoted = false; }
+            set { SetValue(value.ToString(CultureInfo.InvariantCulture), false); }
         }
 
         public float AsFloat
@@ -104,11 +107,9 @@ namespace SimpleJSON
             return made;
         }
 
-        public override string Value
-        {
-            get { return real == null ? string.Empty : real.Value; }
-            set { JSONNode n = real ?? Real(new JSONNode()); n.Value = value; }
-        }
+        public override string Value { get { return real == null ? string.Empty : real.Value; } }
+
+        internal override void SetValue(string text, bool quote) { (real ?? Real(new JSONNode())).SetValue(text, quote); }
 
         public override JSONNode this[string k] { get { return real != null ? real[k] : new JSONLazy(Real(new JSONClass()), k); } set { Real(new JSONClass())[k] = value; } }
         public override JSONNode this[int i] { get { return real != null ? real[i] : new JSONLazy(this, null); } set { Real(new JSONArray())[i] = value; } }
