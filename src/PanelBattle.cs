@@ -227,6 +227,7 @@ public class PanelBattle : MonoBehaviour {
 
             battleUI.SetGageHP(0, BattleUser.hp / BattleUser.hpMax);
             battleUI.SetGageHP(1, BattleEnemy.hp / BattleEnemy.hpMax);
+            battleUI.SetGageFP(UserData.fp / 100.0f);
 
             medalSlotUpdate();
             updateAttribute();
@@ -841,11 +842,16 @@ public class PanelBattle : MonoBehaviour {
 
     private void EnemyDamageEnd()
     {
+        // A kill closes once: later hits on the dead enemy and a pending Invoke end here.
+        if (gameResult == EBattleResut.Win)
+            return;
+
         enemyAni = enemyAniPrev;
         enemyTime = 0;
 
         if(BattleEnemy.hp <= 0)
         {
+            gameResult = EBattleResut.Win;
             Sound.Instance.play(SoundName.SOUND_Death);
             // Holds the damage pose while the enemy slides down and out.
             enemyAni = ECHARANI.Damage;
@@ -1686,7 +1692,7 @@ public class PanelBattle : MonoBehaviour {
         }
 
         // A new poison only lands when none is running, so it never refreshes an existing timer.
-        if (ndata.m_poison > 0 && poisonProcessed == 0 && bdata.ftime_poison == 0) {
+        if (ndata.m_poison > 0 && poisonProcessed == 0 && bdata.ftime_poison <= 0) {
             medal = UserData.GetMedalByName("medal_pas_poison");
             oProb = medal.value * ndata.m_poison;
             if (oProb > 60) {
@@ -1723,7 +1729,7 @@ public class PanelBattle : MonoBehaviour {
             }
         }
 
-        if (ndata.m_slow > 0 && slowProcessed == 0 && bdata.ftime_slow == 0) {
+        if (ndata.m_slow > 0 && slowProcessed == 0 && bdata.ftime_slow <= 0) {
             medal = UserData.GetMedalByName("medal_pas_slow");
             oProb = medal.value * ndata.m_slow;
             if (oProb > 60) {
@@ -1758,7 +1764,7 @@ public class PanelBattle : MonoBehaviour {
             }
         }
 
-        if (ndata.m_stun > 0 && stunProcessed == 0 && bdata.ftime_stun == 0) {
+        if (ndata.m_stun > 0 && stunProcessed == 0 && bdata.ftime_stun <= 0) {
             medal = UserData.GetMedalByName("medal_pas_stun");
             oProb = medal.value * ndata.m_stun;
             if (oProb > 60) {

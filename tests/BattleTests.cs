@@ -90,23 +90,49 @@ public class BattleTests
         Enemy.hp = Enemy.hpMax = 10000;
         Game.Do("click Canvas/PanelBattle OnPressedDefence");
         float hp = User.hp;
-        while (User.hp == hp) Game.Wait(0.1f);
+        for (int i = 0; i < 300 && User.hp == hp; i++) Game.Wait(0.1f);
         Assert.InRange(hp - User.hp, Enemy.at * 0.8f / 2f - 0.01f, Enemy.at / 2f + 0.01f);
         Game.Do("click Canvas/PanelBattle OnReleaseDefence");
         Assert.False(User.bDefense);
     }
 
     [Fact]
-    public void PassiveMedalsPoisonSlowAndStunTheEnemy()
+    public void AKillIsCountedOnceAfterAnAttackChainOrForAQuickHero()
+    {
+        StartFight("ENEMY_cactus", 2, 20);
+        Game.Do("click Canvas/PanelBattle/talk OnClick");
+        Enemy.hp = 1;
+        Watch(20, () => 0);
+        Game.Wait(2);
+        Assert.Equal(1, UserData.stage);
+        Assert.Equal(UserData.EnemyDic[Enemy_("ENEMY_cactus")].exp, UserData.experience.GetInt());
+
+        StartFight("ENEMY_mudang", 0, 4, "medal_pas_tripleat");
+        User.at = 6;
+        Enemy.hp = 9;
+        Watch(20, () => 0);
+        Game.Wait(2);
+        Assert.Equal(UserData.EnemyDic[Enemy_("ENEMY_mudang")].exp, UserData.experience.GetInt());
+    }
+
+    [Fact]
+    public void PassiveMedalsPoisonSlowAndStunTheEnemyAgainOnceTheLastRanOut()
     {
         StartFight("ENEMY_crownofthorns", 0, 40, "medal_pas_poison", "medal_pas_slow", "medal_pas_stun");
-        Assert.Equal(1, User.m_poison + User.m_slow - User.m_stun);
+        Assert.Equal(new[] { 1, 1, 1 }, new[] { User.m_poison, User.m_slow, User.m_stun });
         Enemy.hp = Enemy.hpMax = 10000;
         User.hp = User.hpMax = 10000;
-        float poison = 0, slow = 0, stun = 0;
-        Watch(60, () => { poison = Math.Max(poison, Enemy.ftime_poison); slow = Math.Max(slow, Enemy.ftime_slow); stun = Math.Max(stun, Enemy.ftime_stun); return 0; });
-        Assert.True(poison > 0 && slow > 0 && stun > 0);
-        Assert.NotNull(User);
+        int poison = 0, slow = 0, stun = 0;
+        float[] last = new float[3];
+        Watch(120, () =>
+        {
+            if (Enemy.ftime_poison > last[0]) poison++;
+            if (Enemy.ftime_slow > last[1]) slow++;
+            if (Enemy.ftime_stun > last[2]) stun++;
+            last = new[] { Enemy.ftime_poison, Enemy.ftime_slow, Enemy.ftime_stun };
+            return 0;
+        });
+        Assert.True(poison > 1 && slow > 1 && stun > 1);
     }
 
     [Fact]
@@ -143,6 +169,7 @@ public class BattleTests
         Game.Wait(5);
         BattleUI ui = Game.Find("Canvas/PanelBattle/battleUI0") != null ? Game.Get<BattleUI>("Canvas/PanelBattle/battleUI0") : Game.Get<BattleUI>("Canvas/PanelBattle/battleUI1");
         Assert.InRange(ui.equipSlots[0].fillAmount, 0.4f, 0.6f);
+        Assert.Equal(0.95f, ((Image)Game.Field(ui, "GageFP")).fillAmount, 3);
 
         Game.Do("click Canvas/PanelBattle OnClickActive 1", "click Canvas/PanelBattle OnClickActive 2");
         Assert.Equal(3f, Enemy.ftime_stun);

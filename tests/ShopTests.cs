@@ -64,13 +64,18 @@ public class ShopTests
         Assert.Equal(22, UserData.dotory.GetInt());
 
         Global.Instance.CallBattle(1, 10);
-        Game.Do("wait 2.5", "click Canvas/PanelBattle/talk OnClickYes", "wait 1", "click " + S + " OnShopClick 1", "click " + S + " OnSkinClick 0");
+        Game.Do("wait 2.5", "click Canvas/PanelBattle/talk OnClickYes", "wait 1", "click " + S + " OnShopClick 1");
+        Assert.Null(Game.Find(S + "/shop1/skin0"));
+        Game.Do("click " + S + " OnSkinClick 0");
         Assert.True(UserData.userGoodDic.ContainsKey(5));
         Assert.Equal(2, UserData.dotory.GetInt());
         Game.Do("wait 1");
 
         Global.Instance.CallBattle(1, 10);
-        Game.Do("wait 2.5", "click Canvas/PanelBattle/talk OnClickYes", "wait 1", "click " + S + " OnCarClick 2");
+        Game.Do("wait 2.5", "click Canvas/PanelBattle/talk OnClickYes", "wait 1", "click " + S + " OnShopClick 1");
+        Assert.NotNull(Game.Find(S + "/shop1/skin0"));
+        Assert.Null(Game.Find(S + "/shop1/skin1"));
+        Game.Do("click " + S + " OnCarClick 2");
         Assert.Equal(UserData.GetString(2), Game.Get<Text>("Canvas/Toast/text").text);
         Assert.False(UserData.userGoodDic.ContainsKey(8));
     }

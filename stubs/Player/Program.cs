@@ -115,6 +115,8 @@ public static class Player
             if (image.fillAmount != 1f) s += " fill=" + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture);
             if (!image.enabled) s += " hidden";
         }
+        Scrollbar bar = t.gameObject.GetComponent<Scrollbar>();
+        if (bar != null) s += " value=" + bar.value.ToString("0.00", CultureInfo.InvariantCulture);
         Console.WriteLine(s);
         for (int i = 0; i < t.childCount; i++)
         {

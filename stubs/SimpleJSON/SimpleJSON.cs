@@ -129,7 +129,6 @@ namespace SimpleJSON
 
         public override int Count { get { return list.Count; } }
         public override void Add(JSONNode item) { list.Add(item); }
-        public override void Add(string key, JSONNode item) { list.Add(item); }
 
         internal override void Write(StringBuilder sb)
         {
@@ -161,7 +160,6 @@ namespace SimpleJSON
         public override JSONNode this[int index]
         {
             get { return index >= 0 && index < members.Count ? members[index].Value : new JSONLazy(this, null); }
-            set { if (index >= 0 && index < members.Count) members[index] = new KeyValuePair<string, JSONNode>(members[index].Key, value); }
         }
 
         public override int Count { get { return members.Count; } }

@@ -67,7 +67,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Kept in memory and saved to prefs.txt in persistentDataPath, one "key\tkind\tvalue" a line.</summary>
+    /// <summary>Kept in memory and saved to prefs.txt in persistentDataPath, one "key\tvalue" a line.</summary>
     public static class PlayerPrefs
     {
         static Dictionary<string, string> values;
@@ -134,7 +134,6 @@ namespace UnityEngine
         public AudioClip clip;
         public bool loop;
         public void Play() { if (!Debug.quiet) Console.WriteLine("[audio] play " + (clip == null ? "none" : clip.name) + (loop ? " (loop)" : string.Empty)); }
-        public void Stop() { }
         public void PlayOneShot(AudioClip shot) { if (!Debug.quiet) Console.WriteLine("[audio] once " + (shot == null ? "none" : shot.name)); }
     }
 

@@ -15,12 +15,8 @@ namespace UnityEngine.UI
         public float fillAmount = 1f;
         public FillMethod fillMethod;
         public Type type;
-        public Vector2 size;
 
-        public void SetNativeSize()
-        {
-            if (sprite != null) size = new Vector2(sprite.rect.width, sprite.rect.height);
-        }
+        public void SetNativeSize() { }
     }
 
     public class Text : Graphic
