@@ -65,25 +65,46 @@ public class PlayTests
     [Fact]
     public void MissionDotCountsTheEventAndGivesItsReward()
     {
-        for (int seed = 0; seed < 6; seed++)
+        Game.StartPlaying();
+        Global.Instance.MainChar = new Vector2(720, 0);
+        Game.ClearDots();
+        Game.Do("click Canvas/PanelPlay OnClickPlay");
+        var met = new System.Collections.Generic.HashSet<string>();
+        bool capped = false;
+        for (int i = 0; i < 19 && (met.Count < 5 || !capped); i++)
         {
-            Game.StartPlaying();
+            if (met.Contains("jewelry01")) UserData.jewelry = 7;
+            int foods = UserData.userFoodList.Count, items = UserData.userItemList.Count, medals = UserData.userMedalDic.Count, jewels = UserData.jewelry;
             Game.PutDot(EMapType.Mission);
-            int foods = UserData.userFoodList.Count, items = UserData.userItemList.Count, medals = UserData.userMedalDic.Count;
-            Game.Do("seed " + seed, "click Canvas/PanelPlay OnClickPlay", "wait 0.2");
-
-            Assert.Equal(1, UserData.nCatchEvent);
-            Assert.Equal(1, PlayerPrefs.GetInt("CATCHEVENT"));
-            bool battle = Game.Find("Canvas/PanelBattle") != null;
-            int gained = UserData.userFoodList.Count - foods + UserData.userItemList.Count - items + UserData.userMedalDic.Count - medals + UserData.jewelry;
-            Assert.Equal(battle ? 0 : 1, gained);
-            Assert.Equal(!battle, Game.Find("Canvas/PanelAni") != null);
+            Game.Do("seed " + (i + 5), "wait 0.2");
+            Assert.Equal(i + 1, UserData.nCatchEvent);
+            Assert.Equal(i + 1, PlayerPrefs.GetInt("CATCHEVENT"));
+            int gained = UserData.userFoodList.Count - foods + UserData.userItemList.Count - items + UserData.userMedalDic.Count - medals;
+            if (Game.Find("Canvas/PanelBattle") != null)
+            {
+                met.Add("enemy");
+                Assert.Equal(0, gained);
+                Game.Wait(2.5f);
+                ((SOBattleData)Game.Field(Game.Get<PanelBattle>("Canvas/PanelBattle"), "BattleEnemy")).hp = 1;
+                Game.Wait(15);
+                Assert.Null(Game.Find("Canvas/PanelBattle"));
+                continue;
+            }
+            string shown = Game.Get<PanelAni>("Canvas/PanelAni").evtImage.sprite.name;
+            string reward = UserData.userFoodList.Count > foods ? UserData.FoodDic[UserData.userFoodList.Last()].image
+                : UserData.userItemList.Count > items ? UserData.ItemDic[UserData.userItemList.Last()].image
+                : UserData.userMedalDic.Count > medals ? UserData.MedalDic[UserData.userMedalDic[UserData.userMedalDic.Keys.Max()]].image
+                : "jewelry01";
+            Assert.Equal(reward, shown);
+            Assert.Equal(reward == "jewelry01" ? 0 : 1, gained);
+            Assert.Equal(reward == "jewelry01" ? System.Math.Min(jewels + 1, 7) : jewels, UserData.jewelry);
+            capped |= reward == "jewelry01" && jewels == 7;
+            met.Add(reward.Split('_')[0]);
             Game.Wait(4);
             Assert.Null(Game.Find("Canvas/PanelAni"));
         }
-        UserData.jewelry = 9;
-        UserData.SaveJewelry();
-        Assert.Equal(7, UserData.jewelry);
+        Assert.Equal(new[] { "enemy", "food", "item", "jewelry01", "medal" }, met.OrderBy(m => m));
+        Assert.True(capped);
     }
 
     [Fact]

@@ -33,12 +33,12 @@ public class PuzzleTests
         return n;
     }
 
-    static void Tap(int x, int y) { Game.Do("click " + P + "/blocks/" + x + "x" + y + "/0 OnClick"); }
+    internal static void Tap(int x, int y) { Game.Do("click " + P + "/blocks/" + x + "x" + y + "/0 OnClick"); }
 
     /// <summary>
     /// A chip with a neighbour of its type, as x, y.
     /// </summary>
-    static int[] Pair()
+    internal static int[] Pair()
     {
         GameObject[,] c = Chips;
         for (int y = 0; y < 6; y++)

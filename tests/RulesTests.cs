@@ -55,6 +55,7 @@ public class RulesTests
     {
         Game.Start();
         for (int i = 0; i < 10; i++) Assert.Equal(0, UserData.FoodDic[UserData.GetRandomFood()].nstar);
-        Assert.InRange(UserData.FoodDic[UserData.GetRandomFood()].nstar, 0, 1);
+        Game.Do("seed 2");
+        Assert.Equal(1, UserData.FoodDic[UserData.GetRandomFood()].nstar);
     }
 }

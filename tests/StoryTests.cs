@@ -208,18 +208,18 @@ public class StoryTests
     public void FoodStarAndThirtyPercentChecksGiveAnItem()
     {
         Meet(5);
-        Game.Do("click " + B + "talk OnClick", "click " + B + "MP_IVT_FOOD/content/0 OnClick");
+        Game.Do("click " + B + "talk OnClick", "seed 0", "click " + B + "MP_IVT_FOOD/content/0 OnClick");
         Assert.Empty(UserData.userFoodList);
-        if (UserData.userItemList.Count == 2)
-        {
-            Assert.True(UserData.ItemDic[UserData.userItemList[1]].nstar >= 1);
-            Game.Wait(2);
-            Assert.Equal(UserData.GetString(106), Talk());
-        }
-        else
-        {
-            Assert.Equal(UserData.GetString(107), Talk());
-        }
+        Assert.Equal(2, UserData.userItemList.Count);
+        Assert.True(UserData.ItemDic[UserData.userItemList[1]].nstar >= 1);
+        Game.Wait(2);
+        Assert.Equal(UserData.GetString(106), Talk());
+
+        Meet(5);
+        UserData.userFoodList[0] = 1;
+        Game.Do("click " + B + "talk OnClick", "seed 14", "click " + B + "MP_IVT_FOOD/content/0 OnClick");
+        Assert.Single(UserData.userItemList);
+        Assert.Equal(UserData.GetString(107), Talk());
     }
 
     [Fact]

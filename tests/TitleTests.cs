@@ -43,19 +43,43 @@ public class TitleTests
     [Fact]
     public void LeaderboardsGetKillsStageAndPuzzleAndEveryTenthEvent()
     {
-        Game.Start();
-        for (int i = 0; i < 9; i++) UserData.SaveEvents();
-        Assert.False(Social.boards.ContainsKey(GPGSIds.leaderboard_events));
-        UserData.SaveEvents();
+        Game.StartPlaying(dir => Game.SetPrefs(dir, "EVENTS=8\n"));
+        Global.Instance.MainChar = new Vector2(720, 0);
+        Game.ClearDots();
+        Game.Do("click Canvas/PanelPlay OnClickPlay");
+        for (int i = 0; i < 2; i++)
+        {
+            Assert.False(Social.boards.ContainsKey(GPGSIds.leaderboard_events));
+            Game.PutDot(EMapType.Mission);
+            Game.Do("seed 1", "wait 4.2");
+        }
         Assert.Equal(10, Social.boards[GPGSIds.leaderboard_events]);
 
-        UserData.SaveKills();
-        UserData.stage = 2;
-        UserData.SaveStage();
-        UserData.SetBestScore(1200);
+        Game.PutDot(EMapType.Boss);
+        Game.Do("wait 2.6", "click Canvas/PanelBattle/talk OnClick");
+        ((SOBattleData)Game.Field(Game.Get<PanelBattle>("Canvas/PanelBattle"), "BattleEnemy")).hp = 1;
+        Game.Wait(20);
         Assert.Equal(1, Social.boards[GPGSIds.leaderboard_kill]);
-        Assert.Equal(2, Social.boards[GPGSIds.leaderboard_stage]);
-        Assert.Equal(1200, Social.boards[GPGSIds.leaderboard_puzzle]);
-        Game.Do("click Canvas/PanelIntro OnClickLeaderboard");
+        Assert.Equal(1, Social.boards[GPGSIds.leaderboard_stage]);
+
+        UserData.exps = "8".Encrypt();
+        Global.Instance.CallBattle(1, 8);
+        Game.Do("wait 2.5", "click Canvas/PanelBattle/talk OnClickNo", "wait 1");
+        int[] pair = PuzzleTests.Pair();
+        PuzzleTests.Tap(pair[0], pair[1]);
+        Game.Wait(40);
+        int score = UserData.GetBestScore();
+        Assert.True(score > 0);
+        Assert.Equal(score, Social.boards[GPGSIds.leaderboard_puzzle]);
+        Game.Do("click Canvas/PanelPuzzle/result OnClick", "wait 1", "click Canvas/PanelBattle/talk OnClick", "wait 3");
+        Game.Do("click Canvas/PanelPlay OnClickMain", "wait 1", "click Canvas/PanelPopup OnClickYes", "wait 2");
+
+        var shown = new System.IO.StringWriter();
+        System.IO.TextWriter console = System.Console.Out;
+        System.Console.SetOut(shown);
+        try { Game.Do("click Canvas/PanelIntro OnClickLeaderboard"); }
+        finally { System.Console.SetOut(console); }
+        foreach (var board in Social.boards) Assert.Contains(board.Key + ": " + board.Value, shown.ToString());
+        Assert.Equal(4, Social.boards.Count);
     }
 }
