@@ -64,7 +64,7 @@ public class BalloonProfile : MonoBehaviour
         int exp = UserData.experience.GetInt();
         // Whole hundreds of experience move into exps and only the remainder stays. For example,
         // 250 becomes 50 and 2 is added to exps.
-        if (exp > 100)
+        if (exp >= 100)
         {
             int exps = exp / 100;
             exp = exp % 100;

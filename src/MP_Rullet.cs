@@ -107,6 +107,7 @@ public class MP_RULLET : MonoBehaviour {
 				else if( batting == 3 ) exps *= 16;
 
 				expsget = exps;
+				drawbuttons( false );
 				ImageExp.SetActive( true );
 				ImageExp.transform.localPosition = new Vector3( -300f, -150f, 0f );
 				ImageExp.transform.localPositionTo( 0.4f, new Vector3( 0f, -150f, 0f ) )
@@ -163,6 +164,7 @@ public class MP_RULLET : MonoBehaviour {
 		this.gameObject.SetActive( true );
 		repos();
 		vel = 0f;
+		del = 0f;
 
 		drawbuttons( true );
 

@@ -1286,6 +1286,9 @@ public class PanelBattle : MonoBehaviour {
 
                     if (medal.medal_attr == EMedalAttr.MEDAL_HP) {
                         BattleUser.hp += medal.value;
+                        if(BattleUser.hp > BattleUser.hpMax) {
+                            BattleUser.hp = BattleUser.hpMax; 
+                        }
                     }else if(medal.medal_attr == EMedalAttr.MEDAL_HP_PERCENT){
                         // Example: hpMax 200 with value 25 heals 50, capped at hpMax.
                         BattleUser.hp += (BattleUser.hpMax * medal.value / 100);

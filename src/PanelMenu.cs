@@ -99,6 +99,7 @@ public class PanelMenu : MonoBehaviour
 	public void OnDragBegin()
     {
 		scrollview.enabled = true;
+		bAni = false;
 		prevPos = Input.mousePosition;
 		
 		valueBegin = scrollview.horizontalScrollbar.value;

@@ -46,10 +46,12 @@ public class PanelPopup : MonoBehaviour
 	{
 		gameObject.SetActive (false);
 
-		// The callback is cleared after one call, so a later close cannot fire it again.
+		// The callback is cleared before its call, so a later close cannot fire it again and a
+		// callback that shows the popup anew keeps its new callback.
 		if (returnCB != null) {
-			returnCB (go);
+			DelegateParamGo cb = returnCB;
 			returnCB = null;
+			cb (go);
 		}
 	}
 

@@ -177,6 +177,7 @@ public class PanelPuzzle : MonoBehaviour
 		aniframe = 0f;
 		aniframe_max = 0f;
 		bomb_count = 0;
+		bBombPressed = false;
 		chip_break = 0;
 		score = 0;
 		g_nGamePuzzleBombed = 0;

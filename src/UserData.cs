@@ -369,7 +369,7 @@ public class UserData : MonoBehaviour
         string result = null;
         DateTime time = DateTime.UtcNow;
         DateTime cTime2 = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-        result = (time - cTime2).TotalSeconds.ToString();
+        result = (time - cTime2).TotalSeconds.ToString(System.Globalization.CultureInfo.InvariantCulture);
         string[] arStr = result.Split('.');
         result = arStr[0];
         return result;
@@ -619,7 +619,7 @@ public class UserData : MonoBehaviour
             SOEnemyAni m = ScriptableObject.CreateInstance<SOEnemyAni>();
             m.idx = node[i]["idx"].AsInt;
             m.sname = (string)node[i]["name"];
-            m.sname.Replace(" ", string.Empty);
+            m.sname = m.sname.Replace(" ", string.Empty);
             m.idle = (string)node[i]["idle"];
             m.idlecnt = node[i]["idlecnt"].AsInt;
             m.atk = (string)node[i]["atk"];
@@ -646,10 +646,10 @@ public class UserData : MonoBehaviour
             SOEnemy m = ScriptableObject.CreateInstance<SOEnemy>();
             m.idx = node[i]["idx"].AsInt;
             m.sname = (string)node[i]["name"];
-            m.sname.Replace(" ", string.Empty);
+            m.sname = m.sname.Replace(" ", string.Empty);
             m.npc = (string)node[i]["npc"];
-            m.npc.Replace("0", string.Empty);
-            m.npc.Replace(" ", string.Empty);
+            m.npc = m.npc.Replace("0", string.Empty);
+            m.npc = m.npc.Replace(" ", string.Empty);
             m.hp = node[i]["hp"].AsInt;
             m.at = node[i]["at"].AsInt;
             m.dx = node[i]["dx"].AsInt;
@@ -659,8 +659,8 @@ public class UserData : MonoBehaviour
             m.rate = node[i]["rate"].AsInt;
             m.dietype = node[i]["dietype"].AsInt;
             m.spec = (string)node[i]["spec"];
-            m.spec.Replace(" ", string.Empty);
-            m.spec.Replace("0", string.Empty);
+            m.spec = m.spec.Replace(" ", string.Empty);
+            m.spec = m.spec.Replace("0", string.Empty);
             EnemyDic.Add(m.idx, m);
         }
 
@@ -680,9 +680,9 @@ public class UserData : MonoBehaviour
             SOFood m = ScriptableObject.CreateInstance<SOFood>();
             m.idx = node[i]["idx"].AsInt;
             m.sname = (string)node[i]["name"];
-            m.sname.Replace(" ", string.Empty);
+            m.sname = m.sname.Replace(" ", string.Empty);
             m.image = (string)node[i]["image"];
-            m.image.Replace(" ", string.Empty);
+            m.image = m.image.Replace(" ", string.Empty);
             m.nstar = node[i]["nstar"].AsInt;
             m.fp = node[i]["foodpoint"].AsInt;
             m.exp = node[i]["expoint"].AsInt;
@@ -703,7 +703,7 @@ public class UserData : MonoBehaviour
             SOGood m = ScriptableObject.CreateInstance<SOGood>();
             m.idx = node[i]["idx"].AsInt;
             m.image = (string)node[i]["img"];
-            m.image.Replace(" ", string.Empty);
+            m.image = m.image.Replace(" ", string.Empty);
             m.nPrice = node[i]["nPrice"].AsInt;
             m.nTime = node[i]["nTime"].AsFloat;
             m.onoff = node[i]["OnOff"].AsInt;
@@ -725,9 +725,9 @@ public class UserData : MonoBehaviour
             SOItem m = ScriptableObject.CreateInstance<SOItem>();
             m.idx = node[i]["idx"].AsInt;
             m.sname = (string)node[i]["name"];
-            m.sname.Replace(" ", string.Empty);
+            m.sname = m.sname.Replace(" ", string.Empty);
             m.image = (string)node[i]["image"];
-            m.image.Replace(" ", string.Empty);
+            m.image = m.image.Replace(" ", string.Empty);
             m.nstar = node[i]["nstar"].AsInt;
             ItemDic.Add(m.idx, m);
         }
@@ -746,14 +746,14 @@ public class UserData : MonoBehaviour
             SOMedal m = ScriptableObject.CreateInstance<SOMedal>();
             m.idx = node[i]["idx"].AsInt;
             m.sname = (string)node[i]["name"];
-            m.sname.Replace(" ", string.Empty);
+            m.sname = m.sname.Replace(" ", string.Empty);
             m.name = m.sname;
             m.actpass = node[i]["ActOrPass"].AsInt;
             m.image = (string)node[i]["image"];
-            m.image.Replace(" ", string.Empty);
+            m.image = m.image.Replace(" ", string.Empty);
             m.nstar = node[i]["nstar"].AsInt;
             string s = (string)node[i]["medal_attr"];
-            s.Replace(" ", string.Empty);
+            s = s.Replace(" ", string.Empty);
             m.medal_attr = EMedalAttr.MEDAL_NONE;
             // The text is matched against the names of enum values 1..20 only. Anything else,
             // including values above 20, stays MEDAL_NONE and is logged with the medal's idx and
@@ -796,7 +796,7 @@ public class UserData : MonoBehaviour
             SOMedalAttr m = ScriptableObject.CreateInstance<SOMedalAttr>();
             m.idx = node[i]["idx"].AsInt;
             m.sname = (string)node[i]["name"];
-            m.sname.Replace(" ", string.Empty);
+            m.sname = m.sname.Replace(" ", string.Empty);
             m.value = node[i]["value"].AsInt;
 
             // Keyed by name, so two attributes with the same name make Add throw.
@@ -817,7 +817,7 @@ public class UserData : MonoBehaviour
             SONpc m = ScriptableObject.CreateInstance<SONpc>();
             m.idx = node[i]["idx"].AsInt;
             m.sname = (string)node[i]["name"];
-            m.sname.Replace(" ", string.Empty);
+            m.sname = m.sname.Replace(" ", string.Empty);
 
             m.fight = node[i]["fight"].AsInt;
             m.story = node[i]["story"].AsInt;

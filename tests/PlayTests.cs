@@ -133,6 +133,12 @@ public class PlayTests
         Assert.Null(Game.Find("Canvas/PanelPopup"));
         Assert.NotNull(Game.Find("Canvas/PanelPlay"));
         Assert.Equal(1f, (float)Game.Field(Play, "active_ratio"));
+
+        // A second question asked from the first one's answer gets its own answer.
+        GameObject answer = null;
+        Global.Instance.CallPopup("a", go => Global.Instance.CallPopup("b", go2 => answer = go2));
+        Game.Do("click Canvas/PanelPopup OnClickYes", "wait 0.5", "click Canvas/PanelPopup OnClickYes", "wait 0.5");
+        Assert.NotNull(answer);
     }
 
     [Fact]

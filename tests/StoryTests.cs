@@ -100,6 +100,15 @@ public class StoryTests
         Assert.Equal(0, won % 9);
         Game.Wait(10);
         Closed();
+
+        // Opened again with no bet: it spins until a click, and the bets close with the reward.
+        Global.Instance.CallBattle(1, 7);
+        Game.Do("wait 2.5", "click " + B + "talk OnClickYes", "wait 4");
+        Assert.NotNull(Game.Find(B + "MP_RULLET/bet0"));
+        Game.Do("click " + B + "MP_RULLET OnClick");
+        for (int i = 0; i < 30 && Game.Find(B + "MP_RULLET/ImageExp") == null; i++) Game.Wait(0.1f);
+        Assert.NotNull(Game.Find(B + "MP_RULLET/ImageExp"));
+        Assert.Null(Game.Find(B + "MP_RULLET/bet0"));
     }
 
     [Fact]
