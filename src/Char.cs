@@ -13,7 +13,7 @@ public class Char : MonoBehaviour
     float elTime = 0;
     int repeatCount;
 
-    int maxFrmae;
+    int maxFrame;
     float m_speed = 1.0f;
 
     List<EANIMATION> feelingTable = new List<EANIMATION>();
@@ -61,7 +61,7 @@ public class Char : MonoBehaviour
 
             // The callback is cleared before it is called, so it can start a new animation without
             // firing twice.
-            if (onEnd != null && (idx + 1 >= maxFrmae))
+            if (onEnd != null && (idx + 1 >= maxFrame))
             {
                 DelegateParam0 cb = onEnd;
                 onEnd = null;
@@ -71,7 +71,7 @@ public class Char : MonoBehaviour
 
             // Feeling animations loop, and once repeatCount runs out a new random feeling is
             // picked.
-            if (feelingTable.Contains(Global.Instance.charBehavier) && (idx + 1 > maxFrmae))
+            if (feelingTable.Contains(Global.Instance.charBehavier) && (idx + 1 > maxFrame))
             {
                 elTime = 0;
                 if (repeatCount > 0)
@@ -105,7 +105,7 @@ public class Char : MonoBehaviour
 
         Global.Instance.charBehavier = (EANIMATION)(feelingTable[ridx]);
 
-        maxFrmae = Global.Instance.GetCharFrame((int)Global.Instance.charBehavier);
+        maxFrame = Global.Instance.GetCharFrame((int)Global.Instance.charBehavier);
 
     }
 
@@ -122,7 +122,7 @@ public class Char : MonoBehaviour
         m_speed = speed;
         elTime = 0;
         Global.Instance.charBehavier = ani;
-        maxFrmae = Global.Instance.GetCharFrame((int)Global.Instance.charBehavier);
+        maxFrame = Global.Instance.GetCharFrame((int)Global.Instance.charBehavier);
         onEnd = cbEnd;
     }
 

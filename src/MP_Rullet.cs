@@ -21,7 +21,7 @@ public class MP_RULLET : MonoBehaviour {
 	private float			endx;
 	private float			vel;
 	private float			del;
-	private int				batting;
+	private int				betting;
 	private int				spinCount;
 	private DelegateParamInt	conditionCB;
 
@@ -77,19 +77,19 @@ public class MP_RULLET : MonoBehaviour {
 		if( del > 0f && vel > 0f ) {
 			vel -= del * Time.deltaTime;
 
-			float minDel = 0f;
+			float minDist = 0f;
 			int minIdx = 0;
 			// The winning image is the one nearest x = 0, the centre of the strip.
 			if( vel <= 0f ) {
 				// 끝
 				// 중앙에 가까운 image 선택
 				for( int i = 0; i < rulletImages.Length; i++ ) {
-					float del = Mathf.Abs( rulletImages[i].transform.localPosition.x );
-					if( minDel == 0f ) {
-						minDel = del;
+					float dist = Mathf.Abs( rulletImages[i].transform.localPosition.x );
+					if( minDist == 0f ) {
+						minDist = dist;
 						minIdx = i;
-					} else if( del < minDel ) {
-						minDel = del;
+					} else if( dist < minDist ) {
+						minDist = dist;
 						minIdx = i;
 					}
 				}
@@ -102,9 +102,9 @@ public class MP_RULLET : MonoBehaviour {
 				rulletImages[ minIdx ].transform.localPosition = new Vector3( 0f, 20f, 0f );
 				// 재화 획득 = 선택 index 값 * 배팅계수
 				int exps = minIdx;
-				if( batting == 1 ) exps *= 4;
-				else if( batting == 2 ) exps *= 9;
-				else if( batting == 3 ) exps *= 16;
+				if( betting == 1 ) exps *= 4;
+				else if( betting == 2 ) exps *= 9;
+				else if( betting == 3 ) exps *= 16;
 
 				expsget = exps;
 				drawbuttons( false );
@@ -158,7 +158,7 @@ public class MP_RULLET : MonoBehaviour {
 	}
 
 	public void Show( DelegateParamInt nextCB ) {
-		batting = 0;
+		betting = 0;
 		conditionCB = nextCB;
 
 		this.gameObject.SetActive( true );
@@ -211,7 +211,7 @@ public class MP_RULLET : MonoBehaviour {
 		// The buttons are hidden once a bet is paid, so only one bet can be made per Show.
 		drawbuttons( false );
 
-		batting = index + 1; // 1 2 3
+		betting = index + 1; // 1 2 3
 
 		Sound.Instance.play( SoundName.SOUND_ITEMoptain );
 	}

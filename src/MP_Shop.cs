@@ -165,20 +165,20 @@ public class MP_SHOP : MonoBehaviour {
 		// 기존 리스트에 있는지 체크
 		// 있으면 +, 없으면 생성후 +
 		if( UserData.userGoodDic.ContainsKey( sog.idx ) ) {
-			SOGood newood = UserData.userGoodDic[ sog.idx ];
-			newood.nTime += sog.nTime * add_hour;
+			SOGood newGood = UserData.userGoodDic[ sog.idx ];
+			newGood.nTime += sog.nTime * add_hour;
 
-			UserData.SaveUserGood( newood );
+			UserData.SaveUserGood( newGood );
 		} else {
-			SOGood newood = ScriptableObject.CreateInstance<SOGood>();
-			newood.idx = sog.idx;
-			newood.image = sog.image;
-			newood.nPrice = sog.nPrice;
-			newood.nTime = sog.nTime * add_hour;
-			newood.onoff = sog.onoff;
+			SOGood newGood = ScriptableObject.CreateInstance<SOGood>();
+			newGood.idx = sog.idx;
+			newGood.image = sog.image;
+			newGood.nPrice = sog.nPrice;
+			newGood.nTime = sog.nTime * add_hour;
+			newGood.onoff = sog.onoff;
 
-			UserData.userGoodDic.Add( newood.idx, newood );
-			UserData.SaveUserGood( newood );
+			UserData.userGoodDic.Add( newGood.idx, newGood );
+			UserData.SaveUserGood( newGood );
 		}
 
 		Global.Instance.CallToast( " + 1H" );
@@ -213,15 +213,15 @@ public class MP_SHOP : MonoBehaviour {
 			return;
 		}
 
-		SOGood newood = ScriptableObject.CreateInstance<SOGood>();
-		newood.idx = sog.idx;
-		newood.image = sog.image;
-		newood.nPrice = sog.nPrice;
-		newood.nTime = sog.nTime * add_hour;
-		newood.onoff = sog.onoff;
+		SOGood newGood = ScriptableObject.CreateInstance<SOGood>();
+		newGood.idx = sog.idx;
+		newGood.image = sog.image;
+		newGood.nPrice = sog.nPrice;
+		newGood.nTime = sog.nTime * add_hour;
+		newGood.onoff = sog.onoff;
 
-		UserData.userGoodDic.Add( newood.idx, newood );
-		UserData.SaveUserGood( newood );
+		UserData.userGoodDic.Add( newGood.idx, newGood );
+		UserData.SaveUserGood( newGood );
 
 		skinShopUpdate();
 

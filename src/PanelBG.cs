@@ -288,21 +288,21 @@ public class PanelBg : MonoBehaviour
 			int x = -40 + i % 80;
 			int y = -10 + i / 80;
 
-			var spr = GameObject.Instantiate(stonePrefab);
-			spr.transform.SetParent(ground.transform);
-			spr.transform.localScale = Vector3.one;
-			spr.transform.localPosition = new Vector2(x * 5, y * 2);
+			var stone = GameObject.Instantiate(stonePrefab);
+			stone.transform.SetParent(ground.transform);
+			stone.transform.localScale = Vector3.one;
+			stone.transform.localPosition = new Vector2(x * 5, y * 2);
 			if(index == 0)
 			{
-				spr.GetComponent<Stone>().Show(ground1);
+				stone.GetComponent<Stone>().Show(ground1);
 			}
 			else if(index == 1)
 			{
-				spr.GetComponent<Stone>().Show(ground2);
+				stone.GetComponent<Stone>().Show(ground2);
 			}
 			else if(index == 2)
 			{
-				spr.GetComponent<Stone>().Show(ground3);
+				stone.GetComponent<Stone>().Show(ground3);
 			}
 		}
 	}
@@ -354,21 +354,21 @@ public class PanelBg : MonoBehaviour
 		{
 			// Spacing example: 10 clouds gives (720/10)*2=144, so x = index*144 plus a jitter of
 			// 0-35 steps of 4, then doubled when placed.
-			int temp = (int)(720 / bg_cloud_count) * 2;
+			int spacing = 720 / bg_cloud_count * 2;
 			for(int index = -bg_cloud_count/2; index < bg_cloud_count/2; ++index)
 			{
-				int x = index * temp + (int)(Random.value * 10000) % (temp/4) * 4;
+				int x = index * spacing + (int)(Random.value * 10000) % (spacing/4) * 4;
 				// Heights are 200-476 in steps of 4.
 				int y = (50 + (int)(Random.value * 10000) % 70) * 4;
-				int IC = (int)(Random.value * 10000) % 8;
+				int cloudIndex = (int)(Random.value * 10000) % 8;
 
-				var spr = Instantiate(cloudPrefab);
-				spr.transform.SetParent(objsGo.transform);
-				spr.transform.localScale = Vector3.one * 2f;
-				spr.transform.localPosition = new Vector2(x * 2, y);
-				spr.GetComponent<Cloud>().Show(IC);
+				var cloud = Instantiate(cloudPrefab);
+				cloud.transform.SetParent(objsGo.transform);
+				cloud.transform.localScale = Vector3.one * 2f;
+				cloud.transform.localPosition = new Vector2(x * 2, y);
+				cloud.GetComponent<Cloud>().Show(cloudIndex);
 
-				cloudList.Add(spr);
+				cloudList.Add(cloud);
 			}
 		}
 	}

@@ -427,7 +427,7 @@ public class PanelBattle : MonoBehaviour {
         // resume play.
         if (battleType == 2) {
             //맨 마지막 스테이지였을떄만 들어옴
-            Global.Instance.CallCloseOpen(CloseOpeNextStage);
+            Global.Instance.CallCloseOpen(CloseOpenNextStage);
         } else {
             if (battleUI != null) {
                 battleUI.Hide();
@@ -440,7 +440,7 @@ public class PanelBattle : MonoBehaviour {
         }
     }
 
-    void CloseOpeNextStage() {
+    void CloseOpenNextStage() {
         if (battleUI != null) {
             battleUI.Hide();
             battleUI = null;
@@ -703,10 +703,10 @@ public class PanelBattle : MonoBehaviour {
         int defensebychance = GetPassivePenet(who);
 
         if (who == 0) {
-            float atuser = BattleUser.at * UnityEngine.Random.Range(0.8f, 1.0f);
+            float damage = BattleUser.at * UnityEngine.Random.Range(0.8f, 1.0f);
             // A penetration proc (nonzero) skips the halving for a held defense.
             if (BattleEnemy.bDefense == true && defensebychance == 0) {
-                atuser /= 2.0f;
+                damage /= 2.0f;
                 Sound.Instance.play(SoundName.SOUND_Defence);
             } else {
                 Sound.Instance.play(SoundName.SOUND_Defeat);
@@ -715,24 +715,24 @@ public class PanelBattle : MonoBehaviour {
             // The order is fixed: poison ×1.25, then the no-damage roll may zero it, then the
             // shield ×0.9 only if it is still nonzero, then the floor of 1. Example: at 40 × roll
             // 0.9 = 36, defended 18, poisoned 22.5, shielded 20.25, shown as -20.
-            atuser = GetPassivePoisonDemage(1, atuser); //포이즌
-            atuser = GetPassiveNoDemage(1, atuser); //노히트
-            if (atuser != 0) {
-                atuser = GetPassiveDefenceDemage(1, atuser); //방패
+            damage = GetPassivePoisonDemage(1, damage); //포이즌
+            damage = GetPassiveNoDemage(1, damage); //노히트
+            if (damage != 0) {
+                damage = GetPassiveDefenceDemage(1, damage); //방패
             }
 
             // Every hit deals at least 1, so a successful no-damage roll still costs 1 HP.
-            if (atuser < 1)
-                atuser = 1;
+            if (damage < 1)
+                damage = 1;
 
             // Drain heals the attacker from the final damage before the defender loses HP, and the
             // heal is capped at hpMax.
-            BattleUser.hp += GetPassiveDrainHP(0, atuser);
+            BattleUser.hp += GetPassiveDrainHP(0, damage);
             if (BattleUser.hp >= BattleUser.hpMax) {
                 BattleUser.hp = BattleUser.hpMax;
             }
 
-            BattleEnemy.hp -= atuser;
+            BattleEnemy.hp -= damage;
             if (BattleEnemy.hp <= 0) {
                 // result is compared with 0 (None) so the kill is counted and saved only once.
                 if (result == 0) {
@@ -752,7 +752,7 @@ public class PanelBattle : MonoBehaviour {
             }
 
             if (result == 0) {
-                CreateTextDisplay(1.0f, "<color=#ff0000ff>-" + (int)atuser + "</color>", textSPos, textEPos);
+                CreateTextDisplay(1.0f, "<color=#ff0000ff>-" + (int)damage + "</color>", textSPos, textEPos);
                 enemyImage.gameObject.GetComponent<DamageBlink>().SetBlink(1.0f, 10.0f);
             }
 
@@ -773,31 +773,31 @@ public class PanelBattle : MonoBehaviour {
                 userAni = ECHARANI.Attack;
             }
         } else {
-            float atuser = BattleEnemy.at * UnityEngine.Random.Range(0.8f, 1.0f);
+            float damage = BattleEnemy.at * UnityEngine.Random.Range(0.8f, 1.0f);
 
             if (BattleUser.bDefense == true && defensebychance == 0) {
-                atuser /= 2.0f;
+                damage /= 2.0f;
                 Sound.Instance.play(SoundName.SOUND_Defence);
             } else {
                 Sound.Instance.play(SoundName.SOUND_Defeat);
             }
 
-            atuser = GetPassivePoisonDemage(0, atuser); //포이즌
-            atuser = GetPassiveNoDemage(0, atuser); //노히트
-            if (atuser != 0) {
-                atuser = GetPassiveDefenceDemage(0, atuser); //방패
+            damage = GetPassivePoisonDemage(0, damage); //포이즌
+            damage = GetPassiveNoDemage(0, damage); //노히트
+            if (damage != 0) {
+                damage = GetPassiveDefenceDemage(0, damage); //방패
             }
 
-            if (atuser < 1) {
-                atuser = 1;
+            if (damage < 1) {
+                damage = 1;
             }
 
-            BattleEnemy.hp += GetPassiveDrainHP(1, atuser);
+            BattleEnemy.hp += GetPassiveDrainHP(1, damage);
             if (BattleEnemy.hp >= BattleEnemy.hpMax) {
                 BattleEnemy.hp = BattleEnemy.hpMax;
             }
 
-            BattleUser.hp -= atuser;
+            BattleUser.hp -= damage;
             if (BattleUser.hp <= 0) {
                 if (result == 0) {
                     result = EResult.Lose;
@@ -810,7 +810,7 @@ public class PanelBattle : MonoBehaviour {
             UserData.SaveHP();
 
             if (result == 0) {
-                CreateTextDisplay(1.0f, "<color=#ff0000ff>-" + (int)atuser + "</color>", textSPos, textEPos);
+                CreateTextDisplay(1.0f, "<color=#ff0000ff>-" + (int)damage + "</color>", textSPos, textEPos);
                 PanelBg.Instance.mainChar.GetComponent<DamageBlink>().SetBlink(1.0f, 10.0f);
             }
 
@@ -1310,9 +1310,9 @@ public class PanelBattle : MonoBehaviour {
                             BattleUser.egoSlow.GetComponent<BattleEffect>().Close();
                             BattleUser.egoSlow = null;
                         }
-                        if (BattleUser.egoPosition != null) {
-                            BattleUser.egoPosition.GetComponent<BattleEffect>().Close();
-                            BattleUser.egoPosition = null;
+                        if (BattleUser.egoPoison != null) {
+                            BattleUser.egoPoison.GetComponent<BattleEffect>().Close();
+                            BattleUser.egoPoison = null;
                         }
                         if (BattleUser.egoStun != null) {
                             BattleUser.egoStun.GetComponent<BattleEffect>().Close();
@@ -1360,17 +1360,17 @@ public class PanelBattle : MonoBehaviour {
         PoolBattleEffectList.Add(go);
     }
     public GameObject PoolBattleEffectGet() {
-        GameObject gameObject = null;
+        GameObject go = null;
         if (PoolBattleEffectList.Count > 0) {
-            gameObject = PoolBattleEffectList[0];
-            gameObject.SetActive(true);
-            PoolBattleEffectList.Remove(gameObject);
+            go = PoolBattleEffectList[0];
+            go.SetActive(true);
+            PoolBattleEffectList.Remove(go);
         }
-        if (gameObject == null) {
+        if (go == null) {
             Debug.Log("Fail to get GameObject from PoolList() : " + PoolBattleEffectList.Count);
         }
 
-		return gameObject;
+		return go;
     }
     public GameObject MakeBattleEffect(int who, EBattleEffect eBattle, float duration) {
         GameObject go = PoolBattleEffectGet();
@@ -1470,7 +1470,7 @@ public class PanelBattle : MonoBehaviour {
                 oProb = 60;
             }
             if (tProb < oProb) {
-                bdata.m_effect_panet = 1;
+                bdata.m_effect_penet = 1;
                 MakeBattleEffect(id, EBattleEffect.AttackPenet, 1);
                 return 1;
             }
@@ -1487,7 +1487,7 @@ public class PanelBattle : MonoBehaviour {
                 oProb = 60;
             }
             if (tProb < oProb) {
-                bdata.m_effect_panet = 1;
+                bdata.m_effect_penet = 1;
                 MakeBattleEffect(id, EBattleEffect.AttackPenet, 1);
                 return 1;
             }
@@ -1686,9 +1686,9 @@ public class PanelBattle : MonoBehaviour {
             tProb = UnityEngine.Random.Range(0, 100);//랜덤으로 방지되면 poision은 0
             if (tProb < oProb) {
                 bdata.ftime_poison = 0;
-                if (bdata.egoPosition != null) {
-                    bdata.egoPosition.GetComponent<BattleEffect>().Close();
-                    bdata.egoPosition = null;
+                if (bdata.egoPoison != null) {
+                    bdata.egoPoison.GetComponent<BattleEffect>().Close();
+                    bdata.egoPoison = null;
                 }
                 poisonProcessed = 1;
             }
@@ -1707,7 +1707,7 @@ public class PanelBattle : MonoBehaviour {
                 // Poison lasts 40 s, slow 30 s and stun 10 s. The effect is drawn on the target's
                 // side, (id + 1) % 2.
                 bdata.ftime_poison = 40;
-                bdata.egoPosition = MakeBattleEffect((id + 1) % 2, EBattleEffect.StatusPoision, 40);
+                bdata.egoPoison = MakeBattleEffect((id + 1) % 2, EBattleEffect.StatusPoision, 40);
             }
         }
 

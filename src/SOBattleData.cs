@@ -35,11 +35,11 @@ public class SOBattleData : ScriptableObject
     public int m_triple_at;
     public int m_drain;
 
-    public int m_effect_panet;
+    public int m_effect_penet;
     public int m_effect_nodemage;
     public int m_effect_poisonhit;
 
     public GameObject egoSlow;
-    public GameObject egoPosition;
+    public GameObject egoPoison;
     public GameObject egoStun;
 }

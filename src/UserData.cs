@@ -368,8 +368,8 @@ public class UserData : MonoBehaviour
     {
         string result = null;
         DateTime time = DateTime.UtcNow;
-        DateTime cTime2 = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-        result = (time - cTime2).TotalSeconds.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        result = (time - epoch).TotalSeconds.ToString(System.Globalization.CultureInfo.InvariantCulture);
         string[] arStr = result.Split('.');
         result = arStr[0];
         return result;
@@ -388,8 +388,8 @@ public class UserData : MonoBehaviour
         double nextday = double.Parse(today) + li_ScheduleTime;
 
         DateTime time = DateTime.UtcNow;
-        DateTime cTime2 = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-        TimeSpan span = time - cTime2;
+        DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        TimeSpan span = time - epoch;
         double hours = span.TotalHours;
         if (hours >= nextday)
         {
@@ -1592,9 +1592,9 @@ public class UserData : MonoBehaviour
             {
                 if (g_aGameItemFoodCount[2] % 2 == 0 && g_aGameItemFoodCount[2] > 0)
                 {
-                    foreach (KeyValuePair<int, SOFood> med in FoodDic)
+                    foreach (KeyValuePair<int, SOFood> entry in FoodDic)
                     {
-                        item = med.Value;
+                        item = entry.Value;
                         if (item.nstar <= 3)
                         {
                             searchList.Add(item);
@@ -1603,9 +1603,9 @@ public class UserData : MonoBehaviour
                 }
                 else
                 {
-                    foreach (KeyValuePair<int, SOFood> med in FoodDic)
+                    foreach (KeyValuePair<int, SOFood> entry in FoodDic)
                     {
-                        item = med.Value;
+                        item = entry.Value;
                         if (item.nstar <= 2)
                         {
                             searchList.Add(item);
@@ -1615,9 +1615,9 @@ public class UserData : MonoBehaviour
             }
             else
             {
-                foreach (KeyValuePair<int, SOFood> med in FoodDic)
+                foreach (KeyValuePair<int, SOFood> entry in FoodDic)
                 {
-                    item = med.Value;
+                    item = entry.Value;
                     if (item.nstar <= 1)
                     {
                         searchList.Add(item);
@@ -1627,9 +1627,9 @@ public class UserData : MonoBehaviour
         }
         else
         {
-            foreach (KeyValuePair<int, SOFood> med in FoodDic)
+            foreach (KeyValuePair<int, SOFood> entry in FoodDic)
             {
-                item = med.Value;
+                item = entry.Value;
                 if (item.nstar == 0)
                 {
                     searchList.Add(item);
@@ -1668,9 +1668,9 @@ public class UserData : MonoBehaviour
             {
                 if (g_aGameItemItemCount[2] % 2 == 0 && g_aGameItemItemCount[2] > 0)
                 {
-                    foreach (KeyValuePair<int, SOItem> med in ItemDic)
+                    foreach (KeyValuePair<int, SOItem> entry in ItemDic)
                     {
-                        item = med.Value;
+                        item = entry.Value;
                         if (item.nstar <= 3)
                         {
                             searchList.Add(item);
@@ -1679,9 +1679,9 @@ public class UserData : MonoBehaviour
                 }
                 else
                 {
-                    foreach (KeyValuePair<int, SOItem> med in ItemDic)
+                    foreach (KeyValuePair<int, SOItem> entry in ItemDic)
                     {
-                        item = med.Value;
+                        item = entry.Value;
                         if (item.nstar <= 2)
                         {
                             searchList.Add(item);
@@ -1691,9 +1691,9 @@ public class UserData : MonoBehaviour
             }
             else
             {
-                foreach (KeyValuePair<int, SOItem> med in ItemDic)
+                foreach (KeyValuePair<int, SOItem> entry in ItemDic)
                 {
-                    item = med.Value;
+                    item = entry.Value;
                     if (item.nstar <= 1)
                     {
                         searchList.Add(item);
@@ -1703,9 +1703,9 @@ public class UserData : MonoBehaviour
         }
         else
         {
-            foreach (KeyValuePair<int, SOItem> med in ItemDic)
+            foreach (KeyValuePair<int, SOItem> entry in ItemDic)
             {
-                item = med.Value;
+                item = entry.Value;
                 if (item.nstar <= 0)
                 {
                     searchList.Add(item);
@@ -1735,9 +1735,9 @@ public class UserData : MonoBehaviour
         List<SOItem> searchList = new List<SOItem>();
         Debug.Log("GetRandomItem_OverOneStar dic: " + ItemDic.Count);
 
-        foreach (KeyValuePair<int, SOItem> med in ItemDic)
+        foreach (KeyValuePair<int, SOItem> entry in ItemDic)
         {
-            item = med.Value;
+            item = entry.Value;
             if (item.nstar > 0)
             {
                 searchList.Add(item);
@@ -1757,9 +1757,9 @@ public class UserData : MonoBehaviour
     {
         SOItem item = null;
         List<SOItem> searchList = new List<SOItem>();
-        foreach (KeyValuePair<int, SOItem> med in ItemDic)
+        foreach (KeyValuePair<int, SOItem> entry in ItemDic)
         {
-            item = med.Value;
+            item = entry.Value;
             if (item.nstar > 1)
             {
                 searchList.Add(item);
@@ -1777,9 +1777,9 @@ public class UserData : MonoBehaviour
     {
         SOFood item = null;
         List<SOFood> searchList = new List<SOFood>();
-        foreach (KeyValuePair<int, SOFood> med in FoodDic)
+        foreach (KeyValuePair<int, SOFood> entry in FoodDic)
         {
-            item = med.Value;
+            item = entry.Value;
             if (item.nstar == a_nStar)
             {
                 searchList.Add(item);
@@ -1795,9 +1795,9 @@ public class UserData : MonoBehaviour
     {
         SOItem item = null;
         List<SOItem> searchList = new List<SOItem>();
-        foreach (KeyValuePair<int, SOItem> med in ItemDic)
+        foreach (KeyValuePair<int, SOItem> entry in ItemDic)
         {
-            item = med.Value;
+            item = entry.Value;
             if (item.nstar == a_nStar)
             {
                 searchList.Add(item);
@@ -1983,37 +1983,37 @@ public class UserData : MonoBehaviour
         SOEnemy searchItem = null;
         for (int i = 0; i < strList.Count; i++)
         {
-            string fidx = strList[i];
+            string enemyName = strList[i];
             bool bFound = false;
 
             foreach (KeyValuePair<int, SOEnemy> enemy in EnemyDic)
             {
                 searchItem = enemy.Value;
-                if (searchItem.sname.Equals(fidx))
+                if (searchItem.sname.Equals(enemyName))
                 {
                     bFound = true;
-                    Debug.Log("Found! " + fidx);
+                    Debug.Log("Found! " + enemyName);
                     break;
                 }
             }
 
             if (!bFound)
             {
-                Debug.Log("Not Found! " + fidx);
+                Debug.Log("Not Found! " + enemyName);
             }
         }
 
         int r = UnityEngine.Random.Range(0, strList.Count);
-        string findIndex = strList[r];
+        string findName = strList[r];
 
         // If the picked name is not in the table, the loop ends on the last enemy enumerated and
         // that idx is returned.
         foreach (KeyValuePair<int, SOEnemy> enemy in EnemyDic)
         {
             searchItem = enemy.Value;
-            if (searchItem.sname.Equals(findIndex))
+            if (searchItem.sname.Equals(findName))
             {
-                Debug.Log("GameItem_GetEnemy :" + findIndex);
+                Debug.Log("GameItem_GetEnemy :" + findName);
                 break;
             }
         }
@@ -2040,15 +2040,15 @@ public class UserData : MonoBehaviour
         strList.Add("ENEMY_crownofthorns");
 
 
-        string findIndex = strList[nStage];
+        string findName = strList[nStage];
         SOEnemy searchItem = null;
 
         foreach (KeyValuePair<int, SOEnemy> enemy in EnemyDic)
         {
             searchItem = enemy.Value;
-            if (searchItem.sname.Equals(findIndex))
+            if (searchItem.sname.Equals(findName))
             {
-                Debug.Log("GameItem_GetBoss :" + findIndex);
+                Debug.Log("GameItem_GetBoss :" + findName);
                 break;
             }
         }
@@ -2088,15 +2088,15 @@ public class UserData : MonoBehaviour
         }
 
         int r = UnityEngine.Random.Range(0, strList.Count);
-        string findIndex = strList[r];
+        string findName = strList[r];
         SONpc searchItem = null;
 
         foreach (KeyValuePair<int, SONpc> npc in NpcDic)
         {
             searchItem = npc.Value;
-            if (searchItem.sname.Equals(findIndex))
+            if (searchItem.sname.Equals(findName))
             {
-                Debug.Log("GetNPC :" + findIndex);
+                Debug.Log("GetNPC :" + findName);
                 break;
             }
         }

@@ -142,7 +142,7 @@ public class BattleTests
         Enemy.hp = Enemy.hpMax = 10000;
         User.hp = User.hpMax = 10000;
         Assert.True(Watch(60, () => User.attack_again) > 0);
-        Assert.True(Watch(60, () => User.m_effect_panet) > 0);
+        Assert.True(Watch(60, () => User.m_effect_penet) > 0);
         Assert.True(Watch(60, () => User.m_effect_nodemage) > 0);
 
         StartFight("ENEMY_crownofthorns", 0, 40, "medal_pas_drain", "medal_pas_defence", "medal_pas_resistpoison");
