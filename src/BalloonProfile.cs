@@ -57,8 +57,7 @@ public class BalloonProfile : MonoBehaviour
         drawGUIAT();
         drawGUIDX();
 
-        float fpRatio = UserData.fp;
-        fpGage.fillAmount = fpRatio / 100f ;
+        fpGage.fillAmount = UserData.fp / 100f ;
 
         //1 level == 100 exps
         int exp = UserData.experience.GetInt();

@@ -103,7 +103,7 @@ public class Char : MonoBehaviour
         int ridx = Random.Range(0, feelingTable.Count);
         int n = UnityEngine.Random.Range(0, feelingTable.Count);
 
-        Global.Instance.charBehavier = (EANIMATION)(feelingTable[ridx]);
+        Global.Instance.charBehavier = feelingTable[ridx];
 
         maxFrame = Global.Instance.GetCharFrame((int)Global.Instance.charBehavier);
 

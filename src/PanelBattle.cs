@@ -168,7 +168,7 @@ public class PanelBattle : MonoBehaviour {
         // A fixed pool of 20. When it is empty MakeBattleEffect returns null, so stored effect
         // references may be null.
         for (int i = 0; i < 20; i++) {
-            GameObject go = Instantiate(battleEffectPrefab) as GameObject;
+            GameObject go = Instantiate(battleEffectPrefab);
             go.GetComponent<BattleEffect>().SettingCloseCallback(PoolBattleEffectClose);
             go.transform.parent = battleEffectRoot.transform;
             go.transform.localScale = Vector3.one;
@@ -346,15 +346,13 @@ public class PanelBattle : MonoBehaviour {
 
     private int FindNpcByName(string npcName)
     {
-        int idx = 0;
         foreach (KeyValuePair<int, SONpc> item in UserData.NpcDic)
         {
             SONpc npc = item.Value;
 
             if (npc.sname.Equals(npcName))
             {
-                idx = npc.idx;
-                return idx;
+                return npc.idx;
             }
         }
         return 0;
@@ -665,14 +663,14 @@ public class PanelBattle : MonoBehaviour {
     }
     public void CreateImageDisplay(float dur, string path, Vector3 spos, Vector3 epos, DelegateParamInt endcb)
     {
-        GameObject go = Instantiate(imageDisplayPrefab) as GameObject;
+        GameObject go = Instantiate(imageDisplayPrefab);
         go.transform.SetParent(this.transform);
         go.transform.localScale = Vector3.one * 2;
         go.transform.rotation = Quaternion.identity;
         go.GetComponent<ImageDisplay>().Show(dur, path, spos, epos, endcb);
     }
     public void CreateTextDisplay(float dur, string text, Vector3 spos, Vector3 epos) {
-        GameObject go = Instantiate(txtDisplayPrefab) as GameObject;
+        GameObject go = Instantiate(txtDisplayPrefab);
         go.transform.SetParent(this.transform);
         go.transform.localScale = Vector3.one * 2;
         go.transform.rotation = Quaternion.identity;
@@ -989,9 +987,8 @@ public class PanelBattle : MonoBehaviour {
             } else if (story.nImg.Contains("MP_ANI_EXP_SHOP")) {
                 mp_ani_exp.Show(OnClickTalk, 1);
             } else if (story.nImg.Contains("MP_ANI_EXP_0525")) {
-                int exp = 0;
                 // Integer Range excludes the upper bound: 5 to 25 exp.
-                exp = UnityEngine.Random.Range(5, 26);
+                int exp = UnityEngine.Random.Range(5, 26);
                 mp_ani_exp.Show(OnClickTalk, exp);
             } else if (story.nImg.Contains("MP_ANI_EXP")) {
                 // This step only acts on a recorded item choice, and the marker is cleared so it
@@ -1030,15 +1027,13 @@ public class PanelBattle : MonoBehaviour {
                     Global.Instance.UserChoiceType = string.Empty;
                     SOMedal medal = UserData.MedalDic[medalIndex];
                     string path = "Imgs/items/medal/" + medal.image;
-                    Vector3 emt = moveAmount + Vector3.up * 500;
-                    CreateImageDisplay(1.0f, path, emt, moveAmount, OnClickTalk);
+                    CreateImageDisplay(1.0f, path, moveAmount + Vector3.up * 500, moveAmount, OnClickTalk);
                 } else if(Global.Instance.UserChoiceType == "MP_IVT_MEDAL"){
                     int medalIndex = Global.Instance.UserChoiceIndex;
                     Global.Instance.UserChoiceType = string.Empty;
                     SOMedal medal = UserData.MedalDic[medalIndex];
                     string path = "Imgs/items/medal/" + medal.image;
-                    Vector3 emt = moveAmount + Vector3.up* 500;
-                    CreateImageDisplay(1.0f, path, emt, moveAmount, OnClickTalk);
+                    CreateImageDisplay(1.0f, path, moveAmount + Vector3.up * 500, moveAmount, OnClickTalk);
                 }
             } else if (story.nImg.Contains("MP_ANI_ITEM")) {
                 if (Global.Instance.UserChoiceType == "COND_RANDOM_30") {
@@ -1048,8 +1043,7 @@ public class PanelBattle : MonoBehaviour {
                     UserData.SaveUserItem();
                     SOItem item = UserData.ItemDic[itemIndex];
                     string path = "Imgs/items/item/" + item.image;
-                    Vector3 emt = moveAmount + Vector3.up * 500;
-                    CreateImageDisplay(1.0f, path, emt, moveAmount, OnClickTalk);
+                    CreateImageDisplay(1.0f, path, moveAmount + Vector3.up * 500, moveAmount, OnClickTalk);
                 }
             } else if (story.nImg.Contains("MP_ANI_GOODMEDAL")) {
                 OnClickTalk(0);
@@ -1168,7 +1162,7 @@ public class PanelBattle : MonoBehaviour {
         BattleEnemy = ScriptableObject.CreateInstance<SOBattleData>();
         // Each ending adds the base value again: enemy at 15, hp 200, dx 8 with nEnding 2 become
         // at 45, hp 600, dx 48.
-        BattleEnemy.at = (float)enemyData.at + (UserData.nEnding * enemyData.at);
+        BattleEnemy.at = enemyData.at + (UserData.nEnding * enemyData.at);
         BattleEnemy.dx = enemyData.dx + UserData.nEnding * _dxtime;
         BattleEnemy.hp = enemyData.hp + (UserData.nEnding * enemyData.hp);
         BattleEnemy.hpMax = BattleEnemy.hp;
@@ -1265,13 +1259,12 @@ public class PanelBattle : MonoBehaviour {
     }
 
     public void OnClickActive(int slotIdx) {
-        int idx = slotIdx;
         // A slot still cooling down ignores the press.
-        if (BattleUser.medalCooltm[idx] > 0) {
+        if (BattleUser.medalCooltm[slotIdx] > 0) {
             return;
         }
 
-        int userMedalIdx = UserData.medalSlot[idx];
+        int userMedalIdx = UserData.medalSlot[slotIdx];
         if (userMedalIdx > 0) {
             int medalTableIdx = UserData.userMedalDic[userMedalIdx];
             SOMedal medal = UserData.MedalDic[medalTableIdx];
@@ -1281,7 +1274,7 @@ public class PanelBattle : MonoBehaviour {
                     UserData.fp -= medal.foodpoint;
                     UserData.SaveFP();
 
-                    BattleUser.medalCooltm[idx] = medal.cooldown;
+                    BattleUser.medalCooltm[slotIdx] = medal.cooldown;
                     MakeBattleEffect(0, EBattleEffect.ActMedal, 0);
 
                     if (medal.medal_attr == EMedalAttr.MEDAL_HP) {

@@ -739,7 +739,7 @@ public class PanelPlay : MonoBehaviour
 	{
 		int hp = UserData.hp;
 		int nHpMax = UserData.GetHPMax();
-		float ratio = (float)hp / (float)nHpMax;
+		float ratio = (float)hp / nHpMax;
 		hpGage.fillAmount = ratio;
 	}
 
@@ -747,7 +747,7 @@ public class PanelPlay : MonoBehaviour
 	{
 		float fp = UserData.fp;
 		// fp is on a 0..100 scale; for example, 37 fills 0.37 of the gauge.
-		float ratio = (float)fp / 100.0f;
+		float ratio = fp / 100.0f;
 		fpGage.fillAmount = ratio;
 	}
 
@@ -831,7 +831,7 @@ public class PanelPlay : MonoBehaviour
 		if (dotList.Count >= 12)
 			return;
 
-		GameObject objDot = Instantiate(dotobjPrefab) as GameObject;
+		GameObject objDot = Instantiate(dotobjPrefab);
 		objDot.transform.SetParent(miniMapGo.transform);
 		objDot.transform.localScale = Vector3.one;
 		objDot.transform.rotation = Quaternion.identity;

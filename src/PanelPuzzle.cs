@@ -438,8 +438,7 @@ public class PanelPuzzle : MonoBehaviour
 						Chip chip = go.GetComponent<Chip>();
 						// off accumulates how many cells a chip has moved, so the slide animation
 						// covers the whole distance.
-						int a = yy - chip.x;
-						chip.off += a;
+						chip.off += yy - chip.x;
 						chip.x = yy;
 						chip.y = x;
 					}
@@ -449,8 +448,7 @@ public class PanelPuzzle : MonoBehaviour
 				int type = Random.Range(0, CHIP_TYPE);
 
 				for (int k = 0; k < 6; k++) {
-					GameObject go = puzzle_create_chip (0, k);
-					Chip chip = go.GetComponent<Chip>();
+					puzzle_create_chip (0, k);
 				}
 
 				new_row_create++;

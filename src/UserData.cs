@@ -410,16 +410,12 @@ public class UserData : MonoBehaviour
     /// </summary>
     public static int GetHour()
     {
-        int nTime = 0;
-        nTime = DateTime.Now.Hour;
-        return nTime;
+        return DateTime.Now.Hour;
     }
 
     public static int GetMin()
     {
-        int nTime = 0;
-        nTime = DateTime.Now.Minute;
-        return nTime;
+        return DateTime.Now.Minute;
     }
 
     /// <summary>
