@@ -85,7 +85,7 @@ public class BalloonProfile : MonoBehaviour
             hpPlusButton.SetActive(true);
             atPlusButton.SetActive(true);
             // Dexterity takes no more points at 60, so its button stays hidden from there on.
-            if (dx >= 60)
+            if (dx >= (int)EVal.MAX_DX)
                 dxPlusButton.SetActive(false);
             else
             {
@@ -230,7 +230,7 @@ public class BalloonProfile : MonoBehaviour
             
             int dp = UserData.dx.GetInt();
             // At 60 dexterity the hold-to-repeat stops.
-            if (dp >= 60)
+            if (dp >= (int)EVal.MAX_DX)
             {
                 statIndex = 0;
                 feedTime = 0;
@@ -248,7 +248,7 @@ public class BalloonProfile : MonoBehaviour
         if (stat == 3)
         {
             int dp = UserData.dx.GetInt();
-            if (dp >= 60)
+            if (dp >= (int)EVal.MAX_DX)
             {
                 finalProc();
                 dxPlusButton.SetActive(false);

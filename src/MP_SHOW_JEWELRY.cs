@@ -20,7 +20,7 @@ public class MP_SHOW_JEWELRY : MonoBehaviour {
 	}
 
 	void drawJewelry() {
-		for( int i = 0; i < 7; i++ ) {
+		for( int i = 0; i < (int)EVal.MAX_JEWELRY; i++ ) {
 			// jewelries needs at least 7 entries; the first `jewelry` of them are shown.
 			if( UserData.jewelry > i ) jewelries[i].SetActive( true );
 			else jewelries[i].SetActive( false );
@@ -35,7 +35,7 @@ public class MP_SHOW_JEWELRY : MonoBehaviour {
 
 		drawJewelry();
 
-		if( UserData.jewelry < 7 ) buttonFull.SetActive( true );
+		if( UserData.jewelry < (int)EVal.MAX_JEWELRY ) buttonFull.SetActive( true );
 		else buttonFull.SetActive( false );
 		
 		this.gameObject.GetComponent<UnityEngine.UI.Button>().enabled = true;
@@ -45,21 +45,21 @@ public class MP_SHOW_JEWELRY : MonoBehaviour {
 
 		int dot = SecurityIII.GetInt( UserData.dotory );
 
-		if( dot < 3 ) {
+		if( dot < (int)EConstDotory.JewelryFull ) {
 			Global.Instance.CallToast( UserData.GetString(2) );
 			return;
 		} else {
 			// The refill always costs 3 acorns, however many jewels are missing.
-			UserData.dotory = SecurityIII.AddEncInt( UserData.dotory, -3 );
+			UserData.dotory = SecurityIII.AddEncInt( UserData.dotory, -(int)EConstDotory.JewelryFull );
 			UserData.SaveDotory();
 		}
 
-		UserData.jewelry = 7;
+		UserData.jewelry = (int)EVal.MAX_JEWELRY;
 		UserData.SaveJewelry();
 
 		drawJewelry();
 
-		if( UserData.jewelry < 7 ) buttonFull.SetActive( true );
+		if( UserData.jewelry < (int)EVal.MAX_JEWELRY ) buttonFull.SetActive( true );
 		else buttonFull.SetActive( false );
 		
 		Sound.Instance.play( SoundName.SOUND_ITEMoptain );

@@ -1052,7 +1052,7 @@ public class PanelBattle : MonoBehaviour {
         {
             if(story.nImg.Contains("COND_JEWELRY_7") == true)
             {
-                if (UserData.jewelry >= 7)
+                if (UserData.jewelry >= (int)EVal.MAX_JEWELRY)
                 {
                     // Meeting the 7-jewelry condition spends all jewelry, so 9 becomes 0, not 2.
                     UserData.jewelry = 0;

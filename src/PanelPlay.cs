@@ -521,7 +521,7 @@ public class PanelPlay : MonoBehaviour
 	public void Resume(bool bWithPrevAnimation = true)
 	{
 		// Cycles through three consecutive SoundName values by stage.
-		Sound.Instance.playBGM((SoundName)(4 + UserData.stage % 3));
+		Sound.Instance.playBGM(SoundName.BGM_stage1 + UserData.stage % 3);
 
 		if (!gameObject.activeSelf)
 		{
@@ -813,7 +813,7 @@ public class PanelPlay : MonoBehaviour
 		drawGUIHP();
 		drawGUIFP();
 
-		Sound.Instance.playBGM((SoundName)(4 + UserData.stage % 3));
+		Sound.Instance.playBGM(SoundName.BGM_stage1 + UserData.stage % 3);
 	}
 
 	public void NewStage()
@@ -920,7 +920,7 @@ public class PanelPlay : MonoBehaviour
 	public void OnClickRecovery()
 	{
 		int amount = SecurityIII.GetInt(UserData.dotory);
-		if (amount >= 1)
+		if (amount >= (int)EConstDotory.Recover)
 		{
 			int nHpMax = UserData.GetHPMax();
 			// Fills hp to GetHPMax and fp to 100, then pops the full image.

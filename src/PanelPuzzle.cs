@@ -375,7 +375,7 @@ public class PanelPuzzle : MonoBehaviour
 				}
 				if ( bomb_count < BOMB_MAX ) {
 					sub = chip_break % BOMB_CHIPS;
-					bombGage.fillAmount = sub / 10f;
+					bombGage.fillAmount = sub / (float)BOMB_CHIPS;
 				}
 			}
 		}

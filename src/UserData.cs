@@ -556,9 +556,9 @@ public class UserData : MonoBehaviour
     /// </summary>
     public static void SaveJewelry()
     {
-        if (jewelry > 7)
+        if (jewelry > (int)EVal.MAX_JEWELRY)
         {
-            jewelry = 7;
+            jewelry = (int)EVal.MAX_JEWELRY;
         }
         PlayerPrefs.SetInt("JEWELRY", jewelry);
         PlayerPrefs.Save();
